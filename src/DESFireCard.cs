@@ -163,7 +163,7 @@ namespace Garderio.PrinterSDK
 
 			// Driver errors throw; a false return for FSDK_ERROR_EXCEPTION leaves strMADData as
 			// the driver set it.
-			m_objMIFARECard.ReadCard(inputHopper, out strMADData, out fsdkStatus);
+			m_objMIFARECard.ReadCard((int)inputHopper, out strMADData, out fsdkStatus);
 			ConvertFSDK_ERROR(fsdkStatus);
 			
 			return strMADData;
@@ -416,7 +416,7 @@ namespace Garderio.PrinterSDK
 			byte[]							abyReturn;
 
 			// Get KeyVersion
-			abyCommandBuffer[0] = (byte)0xC4;
+			abyCommandBuffer[0] = (byte)0x64;
 			abyCommandBuffer[1] = (byte)nKeyNumber;
 
 			resultStatus = IssueCommand(abyCommandBuffer, out abyReturn);
@@ -692,7 +692,7 @@ namespace Garderio.PrinterSDK
 
 			resultStatus = IssueCommand(abyCommandBuffer, out abyReturn);
 			nReturnOffset = 2;
-			if (DESFireStatusCode.OperationOK == resultStatus)
+			if ((DESFireStatusCode.OperationOK == resultStatus) || (DESFireStatusCode.AdditionalFrame == resultStatus))
 			{
 				if (!AppendFrame(abyReturn, nReturnOffset, abyTempBuffer, ref nTotalData))
 				{
@@ -1128,7 +1128,7 @@ namespace Garderio.PrinterSDK
 
 			// Must be called so the driver releases the card object before the printer can be used
 			// again.
-			m_objMIFARECard.Close(ref fsdkStatus);
+			m_objMIFARECard.Close(out fsdkStatus);
 			ConvertFSDK_ERROR(fsdkStatus);
 		}
 	}
