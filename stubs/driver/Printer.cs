@@ -268,7 +268,8 @@ namespace FARGOPRINTERSDKLib
 
 		/// <summary>
 		/// Brings a card to a reader's station, as the readers' ReadCard do: Hopper1 and Hopper2 feed
-		/// from that hopper, Current takes the card inside, any other value feeds from the selected hopper.
+		/// from that hopper, Current takes the card inside, any other value (and Current with no card
+		/// inside) feeds from the selected hopper.
 		/// </summary>
 		/// <returns>The card, or null when the hopper is empty.</returns>
 		internal Card Bring(int inputHopper, Station station)
