@@ -32,8 +32,8 @@ namespace FARGOPRINTERSDKLib
 		/// <returns>FSDK_ERROR_EXCEPTION when the hopper is empty.</returns>
 		protected FSDK_ERROR Bring(int inputHopper, Station station, out Card card)
 		{
-			card = m_printer.Bring(inputHopper, station);
-			return card == null ? FSDK_ERROR.FSDK_ERROR_EXCEPTION : FSDK_ERROR.FSDK_ERROR_OK;
+			m_printer.Bring(inputHopper, station);
+			return Inside(out card);
 		}
 
 		/// <summary>
