@@ -99,7 +99,8 @@ namespace Garderio.PrinterSDK
 		}
 
 		/// <summary>
-		/// Authenticates the caller with the given key number. After this operation, you must select the Application again.
+		/// Authenticates the caller with the given key number, which must hold the default key, all zeros.
+		/// After this operation, you must select the Application again.
 		/// </summary>
 		/// <param name="nKeyNumber">Key - 0 for application, F for card</param>
 		/// <returns></returns>
@@ -131,7 +132,8 @@ namespace Garderio.PrinterSDK
 				return resultStatus;
 			}
 
-			// Fixup challenge return
+			// Decipher the card's challenge RndB in place, then rotate it left one byte
+			Buffer.BlockCopy(DecipherBlock(abyReturn, 2), 0, abyReturn, 2, 8);
 			abyRNDA[(8)] = abyReturn[3];
 			abyRNDA[(9)] = abyReturn[4];
 			abyRNDA[(10)] = abyReturn[5];
@@ -142,13 +144,53 @@ namespace Garderio.PrinterSDK
 			abyRNDA[(15)] = abyReturn[2];
 
 			// Second frame: the 0xAF continuation code followed by the 16 prepared bytes, 17 bytes
-			// in all.
-			abyRNDA.CopyTo(abyCommandBuffer, 1);
+			// in all, each eight bytes XORed with the block sent before them and deciphered.
+			Buffer.BlockCopy(DecipherBlock(abyRNDA, 0), 0, abyCommandBuffer, 1, 8);
+			for (int i = 0; i < 8; i++)
+			{
+				abyRNDA[8 + i] ^= abyCommandBuffer[1 + i];
+			}
+			Buffer.BlockCopy(DecipherBlock(abyRNDA, 8), 0, abyCommandBuffer, 9, 8);
 			abyCommandBuffer[0] = 0xaf;
 
 			resultStatus = IssueCommand(abyCommandBuffer, out abyReturn);
+
+			// The card must answer with RndA rotated left one byte, enciphered.
+			if (DESFireStatusCode.OperationOK == resultStatus)
+			{
+				byte[] abyAnswer = (abyReturn.Length >= 10) ? DecipherBlock(abyReturn, 2) : null;
+
+				for (int i = 0; i < 8; i++)
+				{
+					if ((null == abyAnswer) || (abyAnswer[i] != abyRNDA[(i + 1) % 8]))
+					{
+						resultStatus = DESFireStatusCode.AuthenticationError;
+					}
+				}
+			}
 	
 			return resultStatus;
+		}
+
+		/// <summary>
+		/// Deciphers one eight byte block with the card's default key: DES with all zeros, given as
+		/// the two equal halves of a TripleDES key.
+		/// </summary>
+		/// <param name="abyBlock">Buffer holding the block.</param>
+		/// <param name="nOffset">Start of the block in the buffer.</param>
+		/// <returns>The deciphered block.</returns>
+		private static byte[] DecipherBlock(byte[] abyBlock, int nOffset)
+		{
+			byte[]					abyOutput = new byte[8];
+
+			using (System.Security.Cryptography.TripleDES des = System.Security.Cryptography.TripleDES.Create())
+			{
+				des.Mode = System.Security.Cryptography.CipherMode.ECB;
+				des.Padding = System.Security.Cryptography.PaddingMode.None;
+				des.CreateDecryptor(new byte[16], null).TransformBlock(abyBlock, nOffset, 8, abyOutput, 0);
+			}
+
+			return abyOutput;
 		}
 
 		/// <summary>
@@ -191,8 +233,12 @@ namespace Garderio.PrinterSDK
 				resultStatus = CreateApplication(16777215, 0x0f, 1);
 			}
 
-			// Select Application
+			// Select Application; without it the files would go into the master application
 			resultStatus = SelectApplication(16777215);
+			if (DESFireStatusCode.OperationOK != resultStatus)
+			{
+				return resultStatus;
+			}
 
 			/*
 			 * Create Files
@@ -915,8 +961,11 @@ namespace Garderio.PrinterSDK
 
 			resultStatus = IssueCommand(abyCommandBuffer);
 
-			// authentication with key 0
-			resultStatus = Authenticate(0x0);
+			// authentication with key 0, once the delete succeeded
+			if (DESFireStatusCode.OperationOK == resultStatus)
+			{
+				resultStatus = Authenticate(0x0);
+			}
 
 			return resultStatus;
 		}

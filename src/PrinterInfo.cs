@@ -297,24 +297,29 @@ namespace Garderio.PrinterSDK
             // The handle must be a movable global memory handle holding a DEVMODE. The lock gives
             // the pointer that is used for both the read and the write-back.
             IntPtr pDevMode = GlobalLock(hDevmode);
-            // Only the header is unmarshalled, to learn how many bytes the full block spans.
-            DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
+            try
+            {
+                // Only the header is unmarshalled, to learn how many bytes the full block spans.
+                DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
 
-            // The public DEVMODE part and the driver-private tail are copied together. For
-            // example, dmSize 220 plus dmDriverExtra 1000 gives 1220 bytes.
-            byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
-            Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
-            
-            // The SDK edits the managed copy, and the changes do not reach native memory until the
-            // next copy.
-            objPrinterInfo.XMLToDevmode(m_printerName, strFileName, bytesDevmode);
+                // The public DEVMODE part and the driver-private tail are copied together. For
+                // example, dmSize 220 plus dmDriverExtra 1000 gives 1220 bytes.
+                byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
+                Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
+                
+                // The SDK edits the managed copy, and the changes do not reach native memory until the
+                // next copy.
+                objPrinterInfo.XMLToDevmode(m_printerName, strFileName, bytesDevmode);
 
-            // The edited bytes are written back with the same length. Skipping this step leaves
-            // the caller's DEVMODE unchanged.
-            Marshal.Copy(bytesDevmode, 0, pDevMode, bytesDevmode.Length);
-            // The unlock is not in a finally block, so an exception in the COM call leaves the
-            // handle locked.
-            GlobalUnlock(hDevmode);
+                // The edited bytes are written back with the same length. Skipping this step leaves
+                // the caller's DEVMODE unchanged.
+                Marshal.Copy(bytesDevmode, 0, pDevMode, bytesDevmode.Length);
+            }
+            finally
+            {
+                // The handle is unlocked even when the COM call throws.
+                GlobalUnlock(hDevmode);
+            }
            
         }
 
@@ -330,17 +335,23 @@ namespace Garderio.PrinterSDK
             bstrXML = strXML;
             
             IntPtr pDevMode = GlobalLock(hDevmode);
-            DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
-            
-            // The size is computed the same way as in XMLToDevmode: dmSize plus dmDriverExtra.
-            byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
-            Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
+            try
+            {
+                DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
+                
+                // The size is computed the same way as in XMLToDevmode: dmSize plus dmDriverExtra.
+                byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
+                Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
 
-            objPrinterInfo.XMLToDevmodeEx(m_printerName, bstrXML, bytesDevmode);
-            
-            // The write-back is required for the changes to reach the caller's handle.
-            Marshal.Copy(bytesDevmode, 0, pDevMode, bytesDevmode.Length);
-            GlobalUnlock(hDevmode);
+                objPrinterInfo.XMLToDevmodeEx(m_printerName, bstrXML, bytesDevmode);
+                
+                // The write-back is required for the changes to reach the caller's handle.
+                Marshal.Copy(bytesDevmode, 0, pDevMode, bytesDevmode.Length);
+            }
+            finally
+            {
+                GlobalUnlock(hDevmode);
+            }
         }
 
         /// <summary>
@@ -352,13 +363,19 @@ namespace Garderio.PrinterSDK
         {
             // This is read-only with respect to the DEVMODE, so nothing is copied back.
             IntPtr pDevMode = GlobalLock(hDevmode);
-            DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
-            byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
-            Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
+            try
+            {
+                DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
+                byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
+                Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
 
-            // The SDK writes the XML file from the copied bytes.
-            objPrinterInfo.DevmodeToXML(m_printerName, strFileName, bytesDevmode);
-            GlobalUnlock(hDevmode);
+                // The SDK writes the XML file from the copied bytes.
+                objPrinterInfo.DevmodeToXML(m_printerName, strFileName, bytesDevmode);
+            }
+            finally
+            {
+                GlobalUnlock(hDevmode);
+            }
         }
 
         /// <summary>
@@ -372,13 +389,19 @@ namespace Garderio.PrinterSDK
             bstrXML = strXML;
 
             IntPtr pDevMode = GlobalLock(hDevmode);
-            DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
-            byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
-            Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
-            
-            // The XML is returned through bstrXML by ref and copied out to the caller afterwards.
-            objPrinterInfo.DevmodeToXMLEx(m_printerName, ref bstrXML, bytesDevmode);
-            GlobalUnlock(hDevmode);
+            try
+            {
+                DEVMODE d = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
+                byte[] bytesDevmode = new byte[d.dmSize + d.dmDriverExtra];
+                Marshal.Copy(pDevMode, bytesDevmode, 0, bytesDevmode.Length);
+                
+                // The XML is returned through bstrXML by ref and copied out to the caller afterwards.
+                objPrinterInfo.DevmodeToXMLEx(m_printerName, ref bstrXML, bytesDevmode);
+            }
+            finally
+            {
+                GlobalUnlock(hDevmode);
+            }
             strXML = bstrXML;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the card printer driver's COM library and the printer behind it: the DESFire
-// card that the MIFARE reader's SendAPDU reaches. No cryptography is checked.
+// card that the MIFARE reader's SendAPDU reaches. Every key is the default all-zero DES key; of the
+// cryptography, only the native authentication (0A) is done.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +71,11 @@ namespace FARGOPRINTERSDKLib
 		/// ATS: its length, then the interface bytes.
 		/// </summary>
 		private static readonly byte[] s_ats = { 0x06, 0x75, 0x77, 0x81, 0x02, 0x80 };
+
+		/// <summary>
+		/// The key of every key number: the default DES key, all zeros, as two equal halves of a TripleDES key.
+		/// </summary>
+		private static readonly byte[] s_key = new byte[16];
 
 		/// <summary>
 		/// The 7-byte UID.
@@ -187,6 +193,42 @@ namespace FARGOPRINTERSDKLib
 			}
 			m_continuation = next => WriteFrames(file, offset + count, remaining - count, next, 1);
 			return Answer(DESFireStatusCode.AdditionalFrame);
+		}
+
+		/// <summary>
+		/// Enciphers one eight byte block with the key.
+		/// </summary>
+		private static byte[] Encipher(byte[] block, int offset)
+		{
+			using (TripleDES des = TripleDES.Create())
+			{
+				byte[] output = new byte[8];
+
+				des.Mode = CipherMode.ECB;
+				des.Padding = PaddingMode.None;
+				des.CreateEncryptor(s_key, null).TransformBlock(block, offset, 8, output, 0);
+				return output;
+			}
+		}
+
+		/// <summary>
+		/// The second step of the native authentication. The frame holds AF, D(RndA) and D(RndB' XOR D(RndA)),
+		/// RndB' being RndB rotated left one byte; the answer is E(RndA'), RndA rotated left one byte.
+		/// </summary>
+		private static byte[] Authenticate(byte[] rndB, byte[] frame)
+		{
+			if (frame.Length != 17)
+			{
+				return Answer(DESFireStatusCode.LengthError);
+			}
+			byte[] rndA = Encipher(frame, 1);
+			byte[] rotatedB = Encipher(frame, 9).Select((b, i) => (byte)(b ^ frame[1 + i])).ToArray();
+
+			if (!rotatedB.SequenceEqual(rndB.Skip(1).Append(rndB[0])))
+			{
+				return Answer(DESFireStatusCode.AuthenticationError);
+			}
+			return Answer(DESFireStatusCode.OperationOK, Encipher(rndA.Skip(1).Append(rndA[0]).ToArray(), 0));
 		}
 
 		/// <summary>
@@ -318,8 +360,10 @@ namespace FARGOPRINTERSDKLib
 					}
 					if (command[0] == 0x0A)
 					{
-						m_continuation = frame => frame.Length == 17 ? Answer(DESFireStatusCode.OperationOK, RandomNumberGenerator.GetBytes(8)) : Answer(DESFireStatusCode.LengthError);
-						return Answer(DESFireStatusCode.AdditionalFrame, RandomNumberGenerator.GetBytes(8));
+						byte[] rndB = RandomNumberGenerator.GetBytes(8);
+
+						m_continuation = frame => Authenticate(rndB, frame);
+						return Answer(DESFireStatusCode.AdditionalFrame, Encipher(rndB, 0));
 					}
 					if (command[0] == 0xC4)
 					{
