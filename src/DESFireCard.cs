@@ -612,24 +612,23 @@ namespace Garderio.PrinterSDK
 			resultStatus = IssueCommand(abyCommandBuffer);
 		
 			// Write Remaining of Command
-			if (nTotalData != nLength)
+			if ((nTotalData != nLength) && (DESFireStatusCode.AdditionalFrame == resultStatus))
 			{	
 				// Continuation frames are 0xAF plus up to 59 data bytes, 60 bytes in all. For 200
 				// bytes: 52 first, then 59, 59, and a final 30.
 				abyCommandBuffer = new byte[60];
 				abyCommandBuffer[0] = (byte)0xAF;
 
-				while ((nLength - nTotalData) > 59)
+				while (((nLength - nTotalData) > 59) && (DESFireStatusCode.AdditionalFrame == resultStatus))
 				{
 					Buffer.BlockCopy(byteData, nTotalData, abyCommandBuffer, 1, 59);
 
-					// Statuses of intermediate frames are overwritten; only the status of the last
-					// frame sent is returned.
+					// A frame that fails ends the write, and its status is returned.
 					resultStatus = IssueCommand(abyCommandBuffer);
 					
 					nTotalData += 59;
 				}
-				if ((nLength - nTotalData) > 0)
+				if (((nLength - nTotalData) > 0) && (DESFireStatusCode.AdditionalFrame == resultStatus))
 				{
 					abyCommandBuffer = new byte[1 + (nLength - nTotalData)];
 					abyCommandBuffer[0] = (byte)0xAF;

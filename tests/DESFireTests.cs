@@ -83,6 +83,7 @@ namespace Garderio.PrinterSDK.Tests
 			Assert.Equal(DESFireStatusCode.OperationOK, card.ReadData(1, 190, 0, out read));
 			Assert.Equal(data.Skip(190).ToArray(), read);
 			Assert.Equal(DESFireStatusCode.BoundaryError, card.WriteData(1, 190, 20, data));
+			Assert.Equal(DESFireStatusCode.BoundaryError, card.WriteData(1, 100, 150, data));
 
 			Assert.Equal(DESFireStatusCode.OperationOK, card.CreateValueFile(2, DESFireCommunicationMode.PlainCommunication, 0xEEEE, 0, 1000, 700, false));
 			Assert.Equal(DESFireStatusCode.OperationOK, card.GetValue(2, out int value));
