@@ -120,7 +120,7 @@ namespace Garderio.PrinterSDK
 			rng.GetBytes(abyRNDA);
 
 			// Authenticate
-			abyBuffer[0] = (byte)0x0A;
+			abyBuffer[0] = 0x0A;
 			abyBuffer[1] = (byte)nKeyNumber;
 
 			resultStatus = IssueCommand(abyBuffer, out abyReturn);
@@ -134,14 +134,14 @@ namespace Garderio.PrinterSDK
 
 			// Decipher the card's challenge RndB in place, then rotate it left one byte
 			Buffer.BlockCopy(DecipherBlock(abyReturn, 2), 0, abyReturn, 2, 8);
-			abyRNDA[(8)] = abyReturn[3];
-			abyRNDA[(9)] = abyReturn[4];
-			abyRNDA[(10)] = abyReturn[5];
-			abyRNDA[(11)] = abyReturn[6];
-			abyRNDA[(12)] = abyReturn[7];
-			abyRNDA[(13)] = abyReturn[8];
-			abyRNDA[(14)] = abyReturn[9];
-			abyRNDA[(15)] = abyReturn[2];
+			abyRNDA[8] = abyReturn[3];
+			abyRNDA[9] = abyReturn[4];
+			abyRNDA[10] = abyReturn[5];
+			abyRNDA[11] = abyReturn[6];
+			abyRNDA[12] = abyReturn[7];
+			abyRNDA[13] = abyReturn[8];
+			abyRNDA[14] = abyReturn[9];
+			abyRNDA[15] = abyReturn[2];
 
 			// Second frame: the 0xAF continuation code followed by the 16 prepared bytes, 17 bytes
 			// in all, each eight bytes XORed with the block sent before them and deciphered.
@@ -362,7 +362,7 @@ namespace Garderio.PrinterSDK
 			byte[]					abyCommandBuffer = new byte[2];
 
 			// Delete File
-			abyCommandBuffer[0] = (byte)0xDF;
+			abyCommandBuffer[0] = 0xDF;
 			abyCommandBuffer[1] = (byte)nFileNumber;
 
 			resultStatus = IssueCommand(abyCommandBuffer);
@@ -462,7 +462,7 @@ namespace Garderio.PrinterSDK
 			byte[]							abyReturn;
 
 			// Get KeyVersion
-			abyCommandBuffer[0] = (byte)0x64;
+			abyCommandBuffer[0] = 0x64;
 			abyCommandBuffer[1] = (byte)nKeyNumber;
 
 			resultStatus = IssueCommand(abyCommandBuffer, out abyReturn);
@@ -493,7 +493,7 @@ namespace Garderio.PrinterSDK
 			byte[]					abyCommandBuffer = new byte[6];
 
 			// Create Application
-			abyCommandBuffer[0] = (byte)0xCA;
+			abyCommandBuffer[0] = 0xCA;
 			// 24bit Application ID - LSB first
 			abyCommandBuffer[1] = (byte)(n24ApplicationID & 0xFF);
 			abyCommandBuffer[2] = (byte)((n24ApplicationID & 0xFF00) >> 8);
@@ -596,7 +596,7 @@ namespace Garderio.PrinterSDK
 			abyCommandBuffer = new byte[nPacketSize + 8];
 
 			// Write
-			abyCommandBuffer[0] = (byte)0x3D;
+			abyCommandBuffer[0] = 0x3D;
 			abyCommandBuffer[1] = (byte)nFileNumber;
 			abyCommandBuffer[2] = (byte)(nOffset & 0xFF);
 			abyCommandBuffer[3] = (byte)((nOffset & 0xFF00) >> 8);
@@ -617,7 +617,7 @@ namespace Garderio.PrinterSDK
 				// Continuation frames are 0xAF plus up to 59 data bytes, 60 bytes in all. For 200
 				// bytes: 52 first, then 59, 59, and a final 30.
 				abyCommandBuffer = new byte[60];
-				abyCommandBuffer[0] = (byte)0xAF;
+				abyCommandBuffer[0] = 0xAF;
 
 				while (((nLength - nTotalData) > 59) && (DESFireStatusCode.AdditionalFrame == resultStatus))
 				{
@@ -631,7 +631,7 @@ namespace Garderio.PrinterSDK
 				if (((nLength - nTotalData) > 0) && (DESFireStatusCode.AdditionalFrame == resultStatus))
 				{
 					abyCommandBuffer = new byte[1 + (nLength - nTotalData)];
-					abyCommandBuffer[0] = (byte)0xAF;
+					abyCommandBuffer[0] = 0xAF;
 
 					Buffer.BlockCopy(byteData, nTotalData, abyCommandBuffer, 1, (nLength - nTotalData));	
 
@@ -662,10 +662,10 @@ namespace Garderio.PrinterSDK
 			int						nReturnOffset;
 
 			// Get frame command
-			abyReturnFrameCommand[0] = (byte)0xAF;
+			abyReturnFrameCommand[0] = 0xAF;
 
 			// Issue Command
-			abyCommandBuffer[0] = (byte)0xBD;
+			abyCommandBuffer[0] = 0xBD;
 			abyCommandBuffer[1] = (byte)nFileNumber;
 			abyCommandBuffer[2] = (byte)(nOffset & 0xFF);
 			abyCommandBuffer[3] = (byte)((nOffset & 0xFF00) >> 8);
@@ -730,10 +730,10 @@ namespace Garderio.PrinterSDK
 			int						nReturnOffset;
 
 			// Get frame command
-			abyReturnFrameCommand[0] = (byte)0xAF;
+			abyReturnFrameCommand[0] = 0xAF;
 
 			// Issue Command
-			abyCommandBuffer[0] = (byte)0x6a;
+			abyCommandBuffer[0] = 0x6a;
 
 			resultStatus = IssueCommand(abyCommandBuffer, out abyReturn);
 			nReturnOffset = 2;
@@ -776,7 +776,7 @@ namespace Garderio.PrinterSDK
 			byte[]					abyCommandBuffer = new byte[1];
 
 			// Format PICC
-			abyCommandBuffer[0] = (byte)0xFC;
+			abyCommandBuffer[0] = 0xFC;
 
 			resultStatus = IssueCommand(abyCommandBuffer);
 
@@ -881,7 +881,7 @@ namespace Garderio.PrinterSDK
 			byte[]					abyCommandBuffer = new byte[18];
 
 			// Create Value File
-			abyCommandBuffer[0] = (byte)0xCC;
+			abyCommandBuffer[0] = 0xCC;
 			abyCommandBuffer[1] = (byte)nFileNumber;
 			abyCommandBuffer[2] = (byte)eCommunicationMode;
 			abyCommandBuffer[3] = (byte)(nAccessRights & 0xFF);
@@ -929,7 +929,7 @@ namespace Garderio.PrinterSDK
 			byte[]					abyCommandBuffer = new byte[8];
 
 			// CreateStdDataFile
-			abyCommandBuffer[0] = (byte)0xCD;
+			abyCommandBuffer[0] = 0xCD;
 			abyCommandBuffer[1] = (byte)nFileNumber;
 			abyCommandBuffer[2] = (byte)eCommunicationMode;
 			abyCommandBuffer[3] = (byte)(nAccessRights & 0xFF);
@@ -953,7 +953,7 @@ namespace Garderio.PrinterSDK
 			DESFireStatusCode		resultStatus;
 			byte[]					abyCommandBuffer = new byte[4];
 			
-			abyCommandBuffer[0] = (byte)0xDA;
+			abyCommandBuffer[0] = 0xDA;
 			abyCommandBuffer[1] = (byte)(n24ApplicationID & 0xFF);
 			abyCommandBuffer[2] = (byte)((n24ApplicationID & 0xFF00) >> 8);
 			abyCommandBuffer[3] = (byte)((n24ApplicationID & 0xFF0000) >> 16);
@@ -1102,34 +1102,34 @@ namespace Garderio.PrinterSDK
 			// GetFirstCard (0 until then).
 			byte[]					byteIntermediateCommand = new byte[byteCommandBuffer.Length+4];
 
-			byteIntermediateCommand[0] = (byte)0xe4;
-			byteIntermediateCommand[1] = (byte)0x10;
+			byteIntermediateCommand[0] = 0xe4;
+			byteIntermediateCommand[1] = 0x10;
 			byteIntermediateCommand[2] = (byte)m_nCardID;
-			byteIntermediateCommand[3] = (byte)0x00;
+			byteIntermediateCommand[3] = 0x00;
 
 			byteCommandBuffer.CopyTo(byteIntermediateCommand, 4);
 
 			byteReturn = IssueReaderCommand(byteIntermediateCommand);
 
-			DESFireStatusCode		deciSCR;			// Decipher Status Code Result
+			DESFireStatusCode		resultStatus;
 
 			// An empty reply maps to IllegalCommandCode.
 			if (0 == byteReturn.Length)
 			{
-				deciSCR = DESFireStatusCode.IllegalCommandCode;
+				resultStatus = DESFireStatusCode.IllegalCommandCode;
 			}
 			else if (1 == byteReturn.Length)
 			{
 				// Status is read big endian from the first two bytes; a lone byte is treated as
 				// the high byte with a zero low byte.
-				deciSCR = (DESFireStatusCode)(byteReturn[0] << 8);
+				resultStatus = (DESFireStatusCode)(byteReturn[0] << 8);
 			}
 			else
 			{
-				deciSCR = (DESFireStatusCode)((byteReturn[0] << 8) + byteReturn[1]);
+				resultStatus = (DESFireStatusCode)((byteReturn[0] << 8) + byteReturn[1]);
 			}
 
-			return deciSCR;
+			return resultStatus;
 		}
 
 		/// <summary>
@@ -1140,11 +1140,11 @@ namespace Garderio.PrinterSDK
 		private DESFireStatusCode IssueCommand(byte[] byteCommandBuffer)
 		{
 			byte[]					byteReturn;
-			DESFireStatusCode		deciSCR;			// Decipher Status Code Result;
+			DESFireStatusCode		resultStatus;
 
-			deciSCR = IssueCommand(byteCommandBuffer, out byteReturn);
+			resultStatus = IssueCommand(byteCommandBuffer, out byteReturn);
 
-			return deciSCR;
+			return resultStatus;
 		}
 
 		/// <summary>
