@@ -15,7 +15,7 @@ namespace Garderio.PrinterSDK
 		/// </summary>
 		protected PrinterBase(string printerName)
 		{
-			// Kept as given, including null; every driver call in the subclasses passes this name
+			// Stored as passed, including null; every driver call in the subclasses passes this name
 			// through unchanged.
 			m_printerName = printerName;
 		}

@@ -263,8 +263,7 @@ namespace Garderio.PrinterSDK
         public PrinterError PrinterErrorEx()
         {
             // This member makes the same call as PrinterError and returns the same value.
-            PrinterError ret = objPrinterInfo.get_PrinterError(m_printerName);
-            return ret;
+            return objPrinterInfo.get_PrinterError(m_printerName);
         }
 
         /// <summary>
